@@ -149,6 +149,8 @@ namespace PeltaLin.Client
 
 		RemoteServer cmdServer;
 
+		private bool isDebug;
+
 		[DllImport("user32.dll", CharSet = CharSet.Auto, ExactSpelling = true)]
 		public static extern bool SetWindowPos(IntPtr hWnd, IntPtr hWndInsertAfter, int x, int y, int cx, int cy, int flags);
 		[DllImport("user32.dll")]
@@ -163,6 +165,7 @@ namespace PeltaLin.Client
 		public MainForm(bool isDebug)
 		{
 			InitializeComponent();
+			this.isDebug = isDebug;
 
 			this.SuspendLayout();
 
@@ -296,7 +299,8 @@ namespace PeltaLin.Client
 				}
 			}
 
-			if (webContainer != null)
+			// 调试时浏览器留在地址栏下方
+			if (webContainer != null && !isDebug)
 			{
 				webContainer.Dock = DockStyle.Fill;
 				webContainer.Margin = Padding.Empty;
@@ -689,7 +693,7 @@ namespace PeltaLin.Client
 		{
 			base.OnKeyDown(e);
 
-			ProcessKeyboard(e.KeyCode);
+			ProcessKeyboard(e.KeyData);
 		}
 
 		protected override void OnLoad(EventArgs e)
@@ -697,7 +701,7 @@ namespace PeltaLin.Client
 			base.OnLoad(e);
 
 			((CefWebClientEx)this.webContainer.Client).SetKeyboardHandler(new KeyboardHandler(this));
-			PrepareForMaximize(true);
+			ResumeBounds();
 
 
 		}

@@ -1,0 +1,8 @@
+namespace PeltaLin.Comm.Http
+{
+	public enum HttpMethodType
+	{
+		Get,
+		Post,
+	}
+}

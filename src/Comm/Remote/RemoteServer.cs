@@ -1,0 +1,73 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Pipes;
+using System.Threading;
+using PeltaLin.Comm.Serialize;
+using PeltaLin.Infrastructure;
+
+namespace PeltaLin.Comm.Remote
+{
+	/// <summary>
+	/// 命名管道服务：每个连接读一行“服务名.方法名”，回一行方法结果的JSON或错误信息
+	/// </summary>
+	public class RemoteServer
+	{
+		private readonly string name;
+		private readonly Dictionary<string, RemoteService> services = new Dictionary<string, RemoteService>();
+
+		public RemoteServer(string name)
+		{
+			this.name = name;
+		}
+
+		public void RegisterService(RemoteService service)
+		{
+			services[service.ServiceName] = service;
+		}
+
+		public void Start()
+		{
+			new Thread(Listen) { IsBackground = true, Name = name }.Start();
+		}
+
+		private void Listen()
+		{
+			while (true)
+			{
+				try
+				{
+					using (var pipe = new NamedPipeServerStream(name, PipeDirection.InOut, NamedPipeServerStream.MaxAllowedServerInstances))
+					{
+						pipe.WaitForConnection();
+						var request = new StreamReader(pipe).ReadLine();
+						new StreamWriter(pipe) { AutoFlush = true }.WriteLine(Invoke(request));
+					}
+				}
+				catch (Exception ex)
+				{
+					LogUtils.LogError(ex);
+				}
+			}
+		}
+
+		private string Invoke(string request)
+		{
+			try
+			{
+				var p = request.Trim().Split('.');
+				RemoteService service;
+				var method = p.Length == 2 && services.TryGetValue(p[0], out service) ? service.GetType().GetMethod(p[1]) : null;
+				if (method == null || !method.IsDefined(typeof(RemoteMethodAttribute), true))
+				{
+					return string.Format("error: 方法“{0}”不存在！", request);
+				}
+				return JsonSerializer.Serialize(method.Invoke(services[p[0]], null));
+			}
+			catch (Exception ex)
+			{
+				return "error: " + ex.Message;
+			}
+		}
+	}
+}
