@@ -6,6 +6,8 @@ using System.Threading;
 using System.Windows.Forms;
 using PeltaLin.Client;
 
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace PeltaLin.Client.Tests
 {
 	/// <summary>
@@ -55,14 +57,22 @@ namespace PeltaLin.Client.Tests
 			Run(() => Application.DoEvents());
 		}
 
+		public static void ClearSettings()
+		{
+			if (Directory.Exists(DataFolder))
+			{
+				Directory.Delete(DataFolder, true);
+			}
+		}
+
 		/// <summary>
 		/// 打开主窗口；clearSettings 时清掉保存的设置，如同第一次启动
 		/// </summary>
 		public static MainForm Open(bool isDebug, bool clearSettings = true)
 		{
-			if (clearSettings && Directory.Exists(DataFolder))
+			if (clearSettings)
 			{
-				Directory.Delete(DataFolder, true);
+				ClearSettings();
 			}
 			var form = Run(() =>
 			{
@@ -76,7 +86,35 @@ namespace PeltaLin.Client.Tests
 
 		public static T Field<T>(object obj, string name)
 		{
-			return (T)obj.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(obj);
+			for (var type = obj.GetType(); ; type = type.BaseType)
+			{
+				var field = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic);
+				if (field != null)
+				{
+					return (T)field.GetValue(obj);
+				}
+			}
+		}
+
+		/// <summary>
+		/// 像消息循环一样把按键交给有焦点的控件：先 PreProcessMessage，未处理再分发（KeyPreview）
+		/// </summary>
+		public static void Key(Control target, Keys keys)
+		{
+			Run(() =>
+			{
+				var msg = Message.Create(target.Handle, (keys & Keys.Alt) != 0 ? 0x104 : 0x100, (IntPtr)(int)keys, IntPtr.Zero);
+				if (!target.PreProcessMessage(ref msg))
+				{
+					typeof(Control).GetMethod("ProcessKeyMessage", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(target, new object[] { msg });
+				}
+			});
+			Settle();
+		}
+
+		public static Form DevTools()
+		{
+			return Run(() => Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Text.StartsWith("DevTools - ")));
 		}
 
 		/// <summary>
