@@ -53,8 +53,11 @@ namespace PeltaLin.Client.Tests
 		/// </summary>
 		public static void Settle()
 		{
-			Thread.Sleep(200);
-			Run(() => Application.DoEvents());
+			for (int i = 0; i < 2; i++)
+			{
+				Thread.Sleep(250);
+				Run(() => Application.DoEvents());
+			}
 		}
 
 		public static void ClearSettings()
