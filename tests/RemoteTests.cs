@@ -47,7 +47,7 @@ namespace PeltaLin.Client.Tests
 			Assert.Equal("null", Send("RemoteCommandService.ForceRefresh"));
 			Ui.Settle();
 			Assert.Equal(1, loads);
-			Assert.StartsWith("error: ", Send("RemoteCommandService.Dispose"));
+			Assert.StartsWith("error: ", Send("RemoteCommandService.ToString"));
 			Ui.Run(() => form.Dispose());
 		}
 	}

@@ -92,6 +92,12 @@ namespace Xilium.CefGlue.WindowsForms
 			return base.ProcessCmdKey(ref msg, keyData);
 		}
 
+		// 其余按键交给网页，窗体的 KeyPreview 收不到
+		protected override bool ProcessKeyMessage(ref Message m)
+		{
+			return true;
+		}
+
 		protected override void OnPaint(PaintEventArgs e)
 		{
 			base.OnPaint(e);
