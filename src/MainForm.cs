@@ -693,7 +693,7 @@ namespace PeltaLin.Client
 		{
 			base.OnKeyDown(e);
 
-			ProcessKeyboard(e.KeyData);
+			ProcessKeyboard(e.KeyCode);
 		}
 
 		protected override void OnLoad(EventArgs e)

@@ -85,7 +85,7 @@ namespace PeltaLin.Client.Tests
 			Assert.Equal("DevTools - " + browser.StartUrl, Ui.DevTools().Text);
 
 			Ui.AnswerMessageBox(DialogResult.Cancel);
-			Ui.Key(Ui.Field<TextBox>(form, "txtUrl"), Keys.F4 | Keys.Alt);
+			Ui.Key(browser, Keys.F4 | Keys.Alt);
 			Assert.True(Ui.Run(() => form.Visible));
 			Ui.AnswerMessageBox(DialogResult.OK);
 			Ui.Key(browser, Keys.F4 | Keys.Alt);
