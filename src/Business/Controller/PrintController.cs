@@ -34,10 +34,11 @@ namespace PeltaLin.Business.Controller
 				document.PrintPage += (sender, e) =>
 				{
 					float y = e.MarginBounds.Top;
-					for (; next < lines.Length && y + font.GetHeight(e.Graphics) <= e.MarginBounds.Bottom; next++)
+					float lineHeight = font.GetHeight(e.Graphics);
+					for (; next < lines.Length && y + lineHeight <= e.MarginBounds.Bottom; next++)
 					{
 						e.Graphics.DrawString(lines[next], font, Brushes.Black, e.MarginBounds.Left, y);
-						y += font.GetHeight(e.Graphics);
+						y += lineHeight;
 					}
 					e.HasMorePages = next < lines.Length;
 				};

@@ -56,13 +56,13 @@ namespace PeltaLin.Comm.Remote
 			try
 			{
 				var p = request.Trim().Split('.');
-				RemoteService service;
+				RemoteService service = null;
 				var method = p.Length == 2 && services.TryGetValue(p[0], out service) ? service.GetType().GetMethod(p[1]) : null;
 				if (method == null || !method.IsDefined(typeof(RemoteMethodAttribute), true))
 				{
 					return string.Format("error: 方法“{0}”不存在！", request);
 				}
-				return JsonSerializer.Serialize(method.Invoke(services[p[0]], null));
+				return JsonSerializer.Serialize(method.Invoke(service, null));
 			}
 			catch (Exception ex)
 			{
