@@ -242,8 +242,11 @@ namespace PeltaLin.Client
 
 		private Icon GetOriginIcon()
 		{
-			var sourceIcon = Properties.Resource.peltalin;
-			return sourceIcon;
+			if (originIcon == null)
+			{
+				originIcon = Properties.Resource.peltalin;
+			}
+			return originIcon;
 		}
 
 
@@ -360,8 +363,8 @@ namespace PeltaLin.Client
 			}
 			else
 			{
-				// 普通 -> 最大化（不记录当前为原始尺寸，因为我们要还原到进入最大化之前保存的原值）
-				this.PrepareForMaximize(false);
+				// 普通 -> 最大化（记录当前尺寸，还原时恢复）
+				this.PrepareForMaximize(true);
 			}
 		}
 
@@ -465,7 +468,8 @@ namespace PeltaLin.Client
 						PrepareForRestore();
 					}
 				});
-				return true;
+				// 未最大化时交给网页
+				return this.WindowState == FormWindowState.Maximized;
 			}
 			else if (key == Keys.F5)
 			{
@@ -778,6 +782,10 @@ namespace PeltaLin.Client
         /// <param name="disposing"></param>
         protected override void Dispose(bool disposing)
 		{
+			if (disposing)
+			{
+				cmdServer.Stop();
+			}
 			if (disposing && (components != null))
 			{
 				components.Dispose();

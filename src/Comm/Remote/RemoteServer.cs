@@ -15,6 +15,8 @@ namespace PeltaLin.Comm.Remote
 	{
 		private readonly string name;
 		private readonly Dictionary<string, RemoteService> services = new Dictionary<string, RemoteService>();
+		private volatile bool stopped;
+		private NamedPipeServerStream pipe;
 
 		public RemoteServer(string name)
 		{
@@ -31,13 +33,22 @@ namespace PeltaLin.Comm.Remote
 			new Thread(Listen) { IsBackground = true, Name = name }.Start();
 		}
 
+		/// <summary>
+		/// 停止监听：关闭正在等待连接的管道
+		/// </summary>
+		public void Stop()
+		{
+			stopped = true;
+			pipe?.Dispose();
+		}
+
 		private void Listen()
 		{
-			while (true)
+			while (!stopped)
 			{
 				try
 				{
-					using (var pipe = new NamedPipeServerStream(name, PipeDirection.InOut, NamedPipeServerStream.MaxAllowedServerInstances))
+					using (pipe = new NamedPipeServerStream(name, PipeDirection.InOut, NamedPipeServerStream.MaxAllowedServerInstances))
 					{
 						pipe.WaitForConnection();
 						var request = new StreamReader(pipe).ReadLine();
@@ -46,7 +57,11 @@ namespace PeltaLin.Comm.Remote
 				}
 				catch (Exception ex)
 				{
-					LogUtils.LogError(ex);
+					// 停止时关闭管道引起的异常不记录
+					if (!stopped)
+					{
+						LogUtils.LogError(ex);
+					}
 				}
 			}
 		}
