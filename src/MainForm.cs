@@ -69,12 +69,12 @@ namespace PeltaLin.Client
 
 			public override bool OnQuery(CefBrowser browser, CefFrame frame, long queryId, string request, bool persistent, CefMessageRouterBrowserSide.Callback callback)
 			{
-				var p = request.Split(new string[] { "\r\n#p#" }, StringSplitOptions.None);
-				if (p.Length > 3)
+				var parts = request.Split(new string[] { "\r\n#p#" }, StringSplitOptions.None);
+				if (parts.Length > 3)
 				{
-					string command = p[0];
-					var type = p[1];
-					var json = p[2];
+					string command = parts[0];
+					var type = parts[1];
+					var json = parts[2];
 					if (string.Equals(command, "PeltaLinApiRequestDoInvoke", StringComparison.OrdinalIgnoreCase))
 					{
 						try

@@ -70,9 +70,9 @@ namespace PeltaLin.Comm.Remote
 		{
 			try
 			{
-				var p = request.Trim().Split('.');
+				var parts = request.Trim().Split('.');
 				RemoteService service = null;
-				var method = p.Length == 2 && services.TryGetValue(p[0], out service) ? service.GetType().GetMethod(p[1]) : null;
+				var method = parts.Length == 2 && services.TryGetValue(parts[0], out service) ? service.GetType().GetMethod(parts[1]) : null;
 				if (method == null || !method.IsDefined(typeof(RemoteMethodAttribute), true))
 				{
 					return string.Format("error: 方法“{0}”不存在！", request);
