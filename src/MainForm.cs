@@ -375,7 +375,7 @@ namespace PeltaLin.Client
 
 		private void SaveBounds()
 		{
-			var hub = ObjectsContainer.GetObject<Domain.Repositories.ISystemSettingRepository>(false);
+			var repository = ObjectsContainer.GetObject<Domain.Repositories.ISystemSettingRepository>(false);
 			var model = new FormLocation();
 			if (this.WindowState == FormWindowState.Maximized)
 			{
@@ -394,7 +394,7 @@ namespace PeltaLin.Client
 				model.Height = this.Height;
 			}
 			var json = JsonSerializer.Serialize(model);
-			hub.Set("formLocation", json, "");
+			repository.Set("formLocation", json, "");
 		}
 
 		private void ResumeBounds()
