@@ -619,13 +619,12 @@ namespace PeltaLin.Client
 			// 处理边缘拖拽命中测试（仅在 Normal，且无边框非最大化 时）
 			if (m.Msg == WM_NCHITTEST && this.FormBorderStyle == FormBorderStyle.None && this.WindowState == FormWindowState.Normal)
 			{
-				int gripSize = ResizeGripSize;
 				var ptScreen = new Point(m.LParam.ToInt32());
 				var ptClient = this.PointToClient(ptScreen);
-				bool atLeft = ptClient.X <= gripSize;
-				bool atRight = ptClient.X >= this.ClientSize.Width - gripSize;
-				bool atTop = ptClient.Y <= gripSize;
-				bool atBottom = ptClient.Y >= this.ClientSize.Height - gripSize;
+				bool atLeft = ptClient.X <= ResizeGripSize;
+				bool atRight = ptClient.X >= this.ClientSize.Width - ResizeGripSize;
+				bool atTop = ptClient.Y <= ResizeGripSize;
+				bool atBottom = ptClient.Y >= this.ClientSize.Height - ResizeGripSize;
 
 				if (atLeft && atTop)
 				{
